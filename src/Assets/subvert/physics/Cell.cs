@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class Cell
+{
+	public List<Sphere> entities = new List<Sphere>();
+}

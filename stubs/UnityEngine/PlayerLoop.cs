@@ -8,7 +8,7 @@ namespace UnityEngine {
 	public static class PlayerLoop {
 		public static List<GameObject> scene = new List<GameObject>();
 		internal static bool running;
-		static int frameCount;
+		static int frameCount, firstFrame;
 		class Routine {
 			public MonoBehaviour owner;
 			public IEnumerator routine;
@@ -28,6 +28,7 @@ namespace UnityEngine {
 			invokes.Clear();
 			running = false;
 			Time.time = 0;
+			firstFrame = frameCount;
 			Screen.SetResolution(1024, 720, false);
 			Application.logCallback = null;
 		}
@@ -50,8 +51,8 @@ namespace UnityEngine {
 		public static void frame(bool click = false, float x = 0, float y = 0){
 			Input.mouseDown = click;
 			Input.mousePosition = new Vector3(x, Screen.height - y, 0);
-			Time.time += Time.deltaTime;
 			frameCount++;
+			Time.time = (frameCount - firstFrame) * Time.deltaTime;
 			foreach(MonoBehaviour b in all<MonoBehaviour>())
 				if(!b.started){
 					b.started = true;

@@ -20,7 +20,7 @@ public static class Scenes {
 	}
 
 	// The evolution game on a 1024x720 screen: the 64x64 floor seen from above right of the 260-pixel sidebar
-	public static Sim sim(){
+	public static Sim sim(string talkbackServer){
 		PlayerLoop.reset();
 		GameObject item = new GameObject("Item");
 		item.tag = "I";
@@ -64,6 +64,14 @@ public static class Scenes {
 		sim.track1Src = game.AddComponent<AudioSource>();
 		sim.track1Src.volume = 0.3f;
 		sim.audioSrcList = new AudioSource[] { game.AddComponent<AudioSource>(), game.AddComponent<AudioSource>(), game.AddComponent<AudioSource>() };
+
+		Talkback talkback = game.AddComponent<Talkback>();
+		talkback.appName = "Evolution";
+		talkback.talkbackURL = talkbackServer + "/talkback";
+		talkback.talkbackRTURL = talkbackServer + "/talkbackRT";
+		talkback.talkbackErrURL = talkbackServer + "/talkbackErr/0";
+		game.AddComponent<RuntimeStats>()._data = new RuntimeStatsData();
+		game.AddComponent<DebugPanel>();
 		PlayerLoop.start();
 		return sim;
 	}
@@ -71,7 +79,8 @@ public static class Scenes {
 
 public static class Program {
 	public static void Main(string[] args){
-		Scenes.sim();
+		// The talkback server's address is a setting: TALKBACK_SERVER, else this machine
+		Scenes.sim(Environment.GetEnvironmentVariable("TALKBACK_SERVER") ?? "http://localhost:8090");
 		string line;
 		while((line = Console.ReadLine()) != null && line.Trim() != "quit"){
 			string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);

@@ -7,7 +7,7 @@ using Xunit;
 
 // The evolution game, through the example's sim scene
 public class SimTests {
-	Sim sim = Scenes.sim();
+	Sim sim = Scenes.sim("http://localhost:9");
 
 	public SimTests(){
 		Application.dataPath = Path.Combine(Path.GetTempPath(), "sim-tests-" + Guid.NewGuid());

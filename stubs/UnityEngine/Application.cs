@@ -110,24 +110,21 @@ namespace UnityEngine {
 		public void AddField(string fieldName, int i){ AddField(fieldName, i.ToString()); }
 	}
 
-	// Posts the form at once; the answer or the error comes in the background
+	// Posts the form and waits for the answer: done at once, with the answer's text or the error
 	public class WWW {
 		static HttpClient client = new HttpClient();
 		public string text, error;
-		public volatile bool isDone;
+		public bool isDone = true;
 
 		public WWW(string url, WWWForm form){
-			client.PostAsync(url, new FormUrlEncodedContent(form.fields)).ContinueWith(t => {
-				try {
-					HttpResponseMessage answer = t.Result;
-					text = answer.Content.ReadAsStringAsync().Result;
-					if(!answer.IsSuccessStatusCode)
-						error = (int)answer.StatusCode + " " + answer.ReasonPhrase;
-				} catch(Exception e){
-					error = e.GetBaseException().Message;
-				}
-				isDone = true;
-			});
+			try {
+				HttpResponseMessage answer = client.Send(new HttpRequestMessage(HttpMethod.Post, url) { Content = new FormUrlEncodedContent(form.fields) });
+				text = new StreamReader(answer.Content.ReadAsStream()).ReadToEnd();
+				if(!answer.IsSuccessStatusCode)
+					error = (int)answer.StatusCode + " " + answer.ReasonPhrase;
+			} catch(Exception e){
+				error = e.Message;
+			}
 		}
 	}
 }

@@ -39,6 +39,13 @@ public static class Scenes {
 		floor.AddComponent<BoxCollider>().size = new Vector3(64, 1, 64);
 		floor.AddComponent<FloorClick>();
 
+		GameObject zone = new GameObject("Zone");
+		zone.transform.position = new Vector3(48, 1, 16);
+		BoxCollider area = zone.AddComponent<BoxCollider>();
+		area.size = new Vector3(16, 4, 16);
+		area.isTrigger = true;
+		zone.AddComponent<ProximityTrigger>();
+
 		GameObject game = new GameObject("Sim");
 		Sim sim = game.AddComponent<Sim>();
 		foreach(FieldInfo f in typeof(Sim).GetFields()){
@@ -75,12 +82,26 @@ public static class Scenes {
 		PlayerLoop.start();
 		return sim;
 	}
+
+	// The physics test screen: Reset spawns the sphere prefab, Step moves them
+	public static void physics(){
+		PlayerLoop.reset();
+		GameObject sphere = new GameObject("Sphere");
+		sphere.AddComponent<Sphere>();
+		PlayerLoop.asset(sphere);
+		GameObject manager = new GameObject("Physics");
+		manager.AddComponent<PhysicsManager>();
+		manager.AddComponent<PhysicsTest>().baseEntity = sphere.transform;
+		PlayerLoop.start();
+	}
 }
 
 public static class Program {
 	public static void Main(string[] args){
-		// The talkback server's address is a setting: TALKBACK_SERVER, else this machine
-		Scenes.sim(Environment.GetEnvironmentVariable("TALKBACK_SERVER") ?? "http://localhost:8090");
+		if(args.Length > 0 && args[0] == "physics")
+			Scenes.physics();
+		else // The talkback server's address is a setting: TALKBACK_SERVER, else this machine
+			Scenes.sim(Environment.GetEnvironmentVariable("TALKBACK_SERVER") ?? "http://localhost:8090");
 		string line;
 		while((line = Console.ReadLine()) != null && line.Trim() != "quit"){
 			string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -90,9 +111,12 @@ public static class Program {
 				PlayerLoop.frame(true, float.Parse(words[1]), float.Parse(words[2]));
 			else if(words[0] == "wait")
 				PlayerLoop.wait(float.Parse(words[1]));
-			else if(words[0] == "screen")
+			else if(words[0] == "screen"){
 				foreach(var control in GUI.drawn)
 					Console.WriteLine(control.line);
+				foreach(ProximityTrigger zone in PlayerLoop.all<ProximityTrigger>())
+					Console.WriteLine("ProximityTrigger near: " + zone.near);
+			}
 			else
 				Console.WriteLine("Commands: click X Y, wait S, screen, quit");
 		}

@@ -161,6 +161,8 @@ public class PhysicsManager : MonoBehaviour
 
 					if (d < 1)
 					{
+						nCollisions ++;
+						s.OnCollision(s2);
 						d = 1 - d;
 
 						s.vel += delta * separationForce * d;

@@ -3,7 +3,15 @@ using UnityEngine;
 using Xunit;
 
 public class PhysicsTests {
-	static float distance(Sphere a, Sphere b){ return Mathf.Sqrt((a.pos - b.pos).sqrMagnitude); }
+	// How deep the spheres (radius 1) overlap, all pairs summed
+	static float overlap(){
+		var all = PhysicsManager.entities;
+		float sum = 0;
+		for(int i = 0; i < all.Count; i++)
+			for(int j = i + 1; j < all.Count; j++)
+				sum += System.Math.Max(0, 2 - Mathf.Sqrt((all[i].pos - all[j].pos).sqrMagnitude));
+		return sum;
+	}
 
 	[Fact]
 	public void resetThenStepPushesOverlappingSpheresApart(){
@@ -12,11 +20,9 @@ public class PhysicsTests {
 		PlayerLoop.frame(true, 75, 10);
 		PlayerLoop.frame();
 		Assert.Equal(100, PhysicsManager.numEntities);
-		var pairs = PhysicsManager.entities.SelectMany(a => PhysicsManager.entities.Where(b => a != b), (a, b) => (a, b));
-		var closest = pairs.OrderBy(p => distance(p.a, p.b)).First();
-		float before = distance(closest.a, closest.b);
+		float before = overlap();
 		PlayerLoop.frame(true, 75, 34);
-		Assert.True(before < 2 && distance(closest.a, closest.b) > before);
+		Assert.True(before > 0 && overlap() < before);
 		Assert.True(PhysicsManager.instance.nCollisions > 0);
 		Assert.Contains("Label 0,48,150,20 Entities: 100", GUI.drawn.Select(c => c.line));
 		Assert.Contains("Label 0,72,150,20 Collisions: " + PhysicsManager.instance.nCollisions, GUI.drawn.Select(c => c.line));

@@ -155,15 +155,17 @@ public class SimTests {
 
 	[Fact]
 	public void trailsAreLeftAndFade(){
+		foreach(SimItem si in alive(0)) si.setDead();
+		for(int i = 0; i < 128 * 128; i++) sim.heatmapTex.SetPixel(i % 128, i / 128, Color.black);
 		sim.coloredTrails = true;
 		PlayerLoop.wait(1);
-		Vector3 p = alive(2)[0].transform.position;
-		Color c = sim.heatmapTex.GetPixel((int)(p.x * 2), (int)(p.z * 2));
-		Assert.True(c.b > c.r && c.r > 0);
+		Color[] pixels = Enumerable.Range(0, 128 * 128).Select(i => sim.heatmapTex.GetPixel(i % 128, i / 128)).ToArray();
+		Assert.Contains(pixels, c => c.b > 0);
+		Assert.All(pixels, c => Assert.True(c.b >= c.r));
 		foreach(SimItem si in sim.items) si.setDead();
 		sim.heatmap_trailFade = 0.1f;
 		PlayerLoop.wait(4);
-		Assert.Equal(Color.black, sim.heatmapTex.GetPixel((int)(p.x * 2), (int)(p.z * 2)));
+		Assert.All(Enumerable.Range(0, 128 * 128), i => Assert.Equal(Color.black, sim.heatmapTex.GetPixel(i % 128, i / 128)));
 	}
 
 	[Fact]

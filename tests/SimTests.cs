@@ -7,7 +7,7 @@ using Xunit;
 
 // The evolution game, through the example's sim scene
 public class SimTests {
-	Sim sim = Scenes.sim("http://localhost:9");
+	Sim sim = Scenes.sim("http://localhost:9"); // no talkback server there: Talkback only warns
 
 	public SimTests(){
 		Application.dataPath = Path.Combine(Path.GetTempPath(), "sim-tests-" + Guid.NewGuid());

@@ -70,7 +70,6 @@ namespace UnityEngine {
 				if(routines.Contains(r) && r.resumeAt <= Time.time && r.frame != frameCount)
 					step(r);
 			GUI.drawn.Clear();
-			GUI.color = Color.white;
 			each("OnGUI");
 			Input.mouseDown = false;
 		}

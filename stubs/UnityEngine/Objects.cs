@@ -130,13 +130,12 @@ namespace UnityEngine {
 	public class Collider : Component {
 		public bool isTrigger;
 		internal List<Collider> inside = new List<Collider>();
-		internal virtual Vector3 mid(){ return transform.position; }
 		internal virtual Vector3 half(){ return Vector3.zero; }
 		internal virtual float reach(){ return half().magnitude; }
 
 		internal bool overlaps(Collider c){
 			for(int i = 0; i < 3; i++)
-				if(System.Math.Abs(mid()[i] - c.mid()[i]) > half()[i] + c.half()[i])
+				if(System.Math.Abs(transform.position[i] - c.transform.position[i]) > half()[i] + c.half()[i])
 					return false;
 			return true;
 		}
@@ -145,7 +144,7 @@ namespace UnityEngine {
 			hit = new RaycastHit();
 			float near = 0, far = maxDistance;
 			for(int i = 0; i < 3; i++){
-				float o = ray.origin[i], d = ray.direction[i], lo = mid()[i] - half()[i], hi = mid()[i] + half()[i];
+				float o = ray.origin[i], d = ray.direction[i], lo = transform.position[i] - half()[i], hi = transform.position[i] + half()[i];
 				if(d == 0){
 					if(o < lo || o > hi) return false;
 					continue;
@@ -188,7 +187,7 @@ namespace UnityEngine {
 			List<RaycastHit> hits = new List<RaycastHit>();
 			direction.Normalize();
 			foreach(Collider c in PlayerLoop.all<Collider>()){
-				Vector3 d = c.mid() - origin;
+				Vector3 d = c.transform.position - origin;
 				float t = Vector3.Dot(d, direction), r = radius + c.reach();
 				float side = (d - direction * t).sqrMagnitude;
 				if((t < 0 ? d.sqrMagnitude : side) > r * r)

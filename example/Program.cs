@@ -1,5 +1,6 @@
 // The host's part: builds each scene in code, as a Unity scene file and its prefabs would hold it (art and sound are blank placeholders), and runs the player loop on typed commands.
 using System;
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 
@@ -108,9 +109,9 @@ public static class Program {
 			if(words.Length == 0)
 				continue;
 			if(words[0] == "click")
-				PlayerLoop.frame(true, float.Parse(words[1]), float.Parse(words[2]));
+				PlayerLoop.frame(true, float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
 			else if(words[0] == "wait")
-				PlayerLoop.wait(float.Parse(words[1]));
+				PlayerLoop.wait(float.Parse(words[1], CultureInfo.InvariantCulture));
 			else if(words[0] == "screen"){
 				foreach(var control in GUI.drawn)
 					Console.WriteLine(control.line);

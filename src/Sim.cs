@@ -720,21 +720,21 @@ public class Sim : MonoBehaviour {
 		//
 		// Tabs
 		//
-		float idx = 2.0f;
-		tmpRect.width = (260-((float)(idx*4)))/3;
-		tmpRect.x = idx;
+		float tabSpacing = 2.0f;
+		tmpRect.width = (260-(tabSpacing*4))/3;
+		tmpRect.x = tabSpacing;
 		
 		GUI.color = Color.white;
 		if(GUI.Button(tmpRect, "", (_guiMode==GUIMode.CREATE_MODE)?createBtnOn:createBtnOff)){
 			_guiMode = GUIMode.CREATE_MODE;
 		}
 		
-		tmpRect.x += tmpRect.width + (float)idx;
+		tmpRect.x += tmpRect.width + tabSpacing;
 		if(GUI.Button(tmpRect, "", (_guiMode==GUIMode.INFO_MODE)?infoBtnOn:infoBtnOff)){
 			_guiMode = GUIMode.INFO_MODE;
 		}
 		
-		tmpRect.x += tmpRect.width + (float)idx;
+		tmpRect.x += tmpRect.width + tabSpacing;
 		if(GUI.Button(tmpRect, "", (_guiMode==GUIMode.SETTINGS_MODE)?settingsBtnOn:settingsBtnOff)){
 			_guiMode = GUIMode.SETTINGS_MODE;
 		}
@@ -755,7 +755,7 @@ public class Sim : MonoBehaviour {
 			
 			float xOffset = 30;
 			tmpRect.y += 20;
-			tmpRect.width = (240-(float)(xOffset*2))/3;
+			tmpRect.width = (240-(xOffset*2))/3;
 			tmpRect.x = 50;
 			
 			tmpRect.width = 32;
@@ -763,17 +763,17 @@ public class Sim : MonoBehaviour {
 			if(GUI.Button(tmpRect, "",  (spawnType==SpawnType.SIM_ITEM_A)?itemA_btnOn:itemA_btnOff)){
 				spawnType = SpawnType.SIM_ITEM_A;
 			}
-			tmpRect.x += tmpRect.width + (float)xOffset;
+			tmpRect.x += tmpRect.width + xOffset;
 			if(GUI.Button(tmpRect, "",  (spawnType==SpawnType.SIM_ITEM_B)?itemB_btnOn:itemB_btnOff)){
 				spawnType = SpawnType.SIM_ITEM_B;
 			}
-			tmpRect.x += tmpRect.width + (float)xOffset;
+			tmpRect.x += tmpRect.width + xOffset;
 			if(GUI.Button(tmpRect, "",  (spawnType==SpawnType.SIM_ITEM_C)?itemC_btnOn:itemC_btnOff)){
 				spawnType = SpawnType.SIM_ITEM_C;
 			}
 				
 			tmpRect.y += 50;
-			tmpRect.width = (240-(float)(xOffset*2))/3;
+			tmpRect.width = (240-(xOffset*2))/3;
 			tmpRect.x = 48;
 			
 			xOffset = 21;
@@ -782,11 +782,11 @@ public class Sim : MonoBehaviour {
 			if(GUI.Button(tmpRect, "",  (spawnType==SpawnType.FOOD_1)?foodA_btnOn:foodA_btnOff)){
 				spawnType = SpawnType.FOOD_1;
 			}
-			tmpRect.x += tmpRect.width + (float)xOffset;
+			tmpRect.x += tmpRect.width + xOffset;
 			if(GUI.Button(tmpRect, "",  (spawnType==SpawnType.FOOD_2)?foodB_btnOn:foodB_btnOff)){
 				spawnType = SpawnType.FOOD_2;
 			}
-			tmpRect.x += tmpRect.width + (float)xOffset;
+			tmpRect.x += tmpRect.width + xOffset;
 			if(GUI.Button(tmpRect, "",  (spawnType==SpawnType.FOOD_3)?foodC_btnOn:foodC_btnOff)){
 				spawnType = SpawnType.FOOD_3;
 			}

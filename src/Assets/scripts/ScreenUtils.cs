@@ -15,7 +15,7 @@ public class ScreenUtils
 	{
 		float ratio = (float)Screen.currentResolution.width / (float)Screen.currentResolution.height;
 
-		float width = 1024.0f;
+		float width = MIN_SCREEN_WIDTH;
 
 		if (Screen.currentResolution.width >= 2560)
 			width = 1920.0f;
@@ -26,7 +26,7 @@ public class ScreenUtils
 		else if (Screen.currentResolution.width >= 1440)
 			width = 1280.0f;
 		else
-			width = 1024.0f;
+			width = MIN_SCREEN_WIDTH;
 
 		float height = width / ratio;
 
